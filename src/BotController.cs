@@ -532,4 +532,16 @@ public class BotController : NetworkBehaviour
         Vector3 dir = (Input.mousePosition - screenPos).normalized;
         return dir;
     }
+
+    public int NetworkbulletSpawnPosIndex
+    {
+        get
+        {
+            return bulletSpawnPosIndex;
+        }
+        set
+        {
+            SetSyncVar(value, ref bulletSpawnPosIndex, 2uL);
+        }
+    }
 }

@@ -166,4 +166,48 @@ public class BotHealth : NetworkBehaviour {
         currentHealth = currentHP;
         healthBar.value = currentHealth;
     }
+
+    private static int kCmdCmd_TakeDamage;
+
+    protected static void InvokeCmdCmd_TakeDamage(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError((object)"Command Cmd_TakeDamage called on client.");
+        }
+        else
+        {
+            ((BotHealth)obj).Cmd_TakeDamage(reader.ReadSingle(), reader.ReadGameObject());
+        }
+    }
+
+    public void CallCmd_TakeDamage(float amount, GameObject transferTo)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError((object)"Command function Cmd_TakeDamage called on server.");
+        }
+        else if (isServer)
+        {
+            Cmd_TakeDamage(amount, transferTo);
+        }
+        else
+        {
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmd_TakeDamage);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(amount);
+            networkWriter.Write(transferTo);
+            SendCommandInternal(networkWriter, 0, "Cmd_TakeDamage");
+        }
+    }
+
+    static BotHealth()
+    {
+        kCmdCmd_TakeDamage = 583219117;
+        NetworkBehaviour.RegisterCommandDelegate(typeof(BotHealth), kCmdCmd_TakeDamage, new NetworkBehaviour.CmdDelegate(InvokeCmdCmd_TakeDamage));
+        NetworkCRC.RegisterBehaviour("BotHealth", 0);
+    }
 }

@@ -213,4 +213,63 @@ public class Health : NetworkBehaviour
 		currentHealth = currentHP;
 		healthBar.value = currentHealth;
 	}
+
+	private static int kCmdCmd_TakeDamage;
+	private static int kCmdCmd_UpdateHealth;
+
+	protected static void InvokeCmdCmd_TakeDamage (NetworkBehaviour obj, NetworkReader reader) {
+		if (!NetworkServer.active) {
+			Debug.LogError ((object)"Command Cmd_TakeDamage called on client.");
+		} else {
+			((Health)obj).Cmd_TakeDamage (reader.ReadSingle (), reader.ReadGameObject ());
+		}
+	}
+
+	protected static void InvokeCmdCmd_UpdateHealth (NetworkBehaviour obj, NetworkReader reader) {
+		if (!NetworkServer.active) {
+			Debug.LogError ((object)"Command Cmd_UpdateHealth called on client.");
+		} else {
+			((Health)obj).Cmd_UpdateHealth ();
+		}
+	}
+
+	public void CallCmd_TakeDamage (float amount, GameObject transferTo) {
+		if (!NetworkClient.active) {
+			Debug.LogError ((object)"Command function Cmd_TakeDamage called on server.");
+		} else if (isServer) {
+			Cmd_TakeDamage (amount, transferTo);
+		} else {
+			NetworkWriter networkWriter = new NetworkWriter ();
+			networkWriter.Write ((short)0);
+			networkWriter.Write ((short)5);
+			networkWriter.WritePackedUInt32 ((uint)kCmdCmd_TakeDamage);
+			networkWriter.Write (GetComponent<NetworkIdentity> ().netId);
+			networkWriter.Write (amount);
+			networkWriter.Write (transferTo);
+			SendCommandInternal (networkWriter, 0, "Cmd_TakeDamage");
+		}
+	}
+
+	public void CallCmd_UpdateHealth () {
+		if (!NetworkClient.active) {
+			Debug.LogError ((object)"Command function Cmd_UpdateHealth called on server.");
+		} else if (isServer) {
+			Cmd_UpdateHealth ();
+		} else {
+			NetworkWriter networkWriter = new NetworkWriter ();
+			networkWriter.Write ((short)0);
+			networkWriter.Write ((short)5);
+			networkWriter.WritePackedUInt32 ((uint)kCmdCmd_UpdateHealth);
+			networkWriter.Write (GetComponent<NetworkIdentity> ().netId);
+			SendCommandInternal (networkWriter, 0, "Cmd_UpdateHealth");
+		}
+	}
+
+	static Health () {
+		kCmdCmd_TakeDamage = 1204513770;
+		NetworkBehaviour.RegisterCommandDelegate (typeof(Health), kCmdCmd_TakeDamage, new NetworkBehaviour.CmdDelegate (InvokeCmdCmd_TakeDamage));
+		kCmdCmd_UpdateHealth = -1786362093;
+		NetworkBehaviour.RegisterCommandDelegate (typeof(Health), kCmdCmd_UpdateHealth, new NetworkBehaviour.CmdDelegate (InvokeCmdCmd_UpdateHealth));
+		NetworkCRC.RegisterBehaviour ("Health", 0);
+	}
 }

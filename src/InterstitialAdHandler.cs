@@ -15,6 +15,15 @@ public class InterstitialAdHandler : MonoBehaviour
 
     // Use this for initialization
     void Start () {
+        RequestInterstitialAd();
+        StartCoroutine(ShowNumerator());
+    }
+
+    void Update () {
+        if (updateTimer)
+        {
+            PlayerPrefs.SetFloat("AdTimer", PlayerPrefs.GetFloat("AdTimer") + Time.deltaTime);
+        }
     }
 	
     void RequestInterstitialAd()

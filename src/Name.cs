@@ -57,4 +57,92 @@ public class Name : NetworkBehaviour
         nameText.text = n;
     }
     #endregion
+
+    private static int kCmdCmd_Name;
+    private static int kRpcRpc_Name;
+
+    public string Network_name
+    {
+        get
+        {
+            return _name;
+        }
+        set
+        {
+            SetSyncVar(value, ref _name, 1uL);
+        }
+    }
+
+    protected static void InvokeCmdCmd_Name(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError((object)"Command Cmd_Name called on client.");
+        }
+        else
+        {
+            ((Name)obj).Cmd_Name(reader.ReadString());
+        }
+    }
+
+    public void CallCmd_Name(string n)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError((object)"Command function Cmd_Name called on server.");
+        }
+        else if (isServer)
+        {
+            Cmd_Name(n);
+        }
+        else
+        {
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)5);
+            networkWriter.WritePackedUInt32((uint)kCmdCmd_Name);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(n);
+            SendCommandInternal(networkWriter, 0, "Cmd_Name");
+        }
+    }
+
+    protected static void InvokeRpcRpc_Name(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError((object)"RPC Rpc_Name called on server.");
+        }
+        else
+        {
+            ((Name)obj).Rpc_Name(reader.ReadString());
+        }
+    }
+
+    public void CallRpc_Name(string n)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError((object)"RPC Function Rpc_Name called on client.");
+        }
+        else
+        {
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpc_Name);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.Write(n);
+            SendRPCInternal(networkWriter, 0, "Rpc_Name");
+        }
+    }
+
+    static Name()
+    {
+        kCmdCmd_Name = -1319542106;
+        NetworkBehaviour.RegisterCommandDelegate(typeof(Name), kCmdCmd_Name, new NetworkBehaviour.CmdDelegate(InvokeCmdCmd_Name));
+        kRpcRpc_Name = 1873190245;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(Name), kRpcRpc_Name, new NetworkBehaviour.CmdDelegate(InvokeRpcRpc_Name));
+        NetworkCRC.RegisterBehaviour("Name", 0);
+    }
 }
