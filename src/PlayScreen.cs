@@ -56,7 +56,7 @@ public class PlayScreen : MonoBehaviour {
 			}
 			// Cleared after every handled press, so a second Escape quits unless SetActiveScreen
 			// is called again.
-			activeScreen = string.Empty;
+			activeScreen = null;
 		}
 	}
 

@@ -65,6 +65,7 @@ public static class Host
                 else
                 {
                     foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer(target, 0, 0));
+                    Engine.Step();
                     foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer(target, 0, 0));
                 }
                 break;
@@ -116,11 +117,26 @@ public static class Host
         return true;
     }
 
+    static string Look(GameObject go)
+    {
+        SpriteRenderer r = go.GetComponent<SpriteRenderer>();
+        return " facing " + go.transform.eulerAngles.z.ToString("0") + " skin " + (r.sprite?.name ?? "none")
+            + (r.color.g < 1 ? " flashing red" : "") + (r.color.a < 1 ? " faded" : "") + (r.enabled ? "" : " hidden")
+            + (go.transform.Cast<Transform>().FirstOrDefault(t => t.name == "PlayerPos")?.gameObject.layer == LayerMask.NameToLayer("Invisible")
+                ? " (on radar: marker at " + (Vector2)go.transform.Cast<Transform>().First(t => t.name == "BorderPos").position + ")"
+                : go.transform.Cast<Transform>().First(t => t.name == "PlayerPos").gameObject.layer == LayerMask.NameToLayer("Radar") ? " (on radar: itself)" : "");
+    }
+
     public static void Show()
     {
         Console.WriteLine("== scene " + SceneManager.GetActiveScene().name + " at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
         foreach (Window d in WindowManager.openWindows) Console.WriteLine("dialog " + d.name + ": " + (d.title != null ? d.title + ": " : "") + d.text);
-        foreach (GameObject go in Engine.SceneObjects.Where(Visible).ToList())
+        List<GameObject> shown = Engine.SceneObjects.Where(Visible).ToList();
+        if (shown.Any(g => g.GetComponent<Health>() != null))
+            Console.WriteLine("field: " + shown.Count(g => g.CompareTag("Bullet")) + " bullets, " + shown.Count(g => g.CompareTag("Pickup")) + " pickups, "
+                + shown.Count(g => g.GetComponent<ExplosionScript>() != null || g.GetComponent<ExplosionScript2>() != null) + " explosions"
+                + (master != null ? "; master server: " + master.numPlayers + " players in the game" : ""));
+        foreach (GameObject go in shown)
         {
             if (go.GetComponent<Text>() is Text t && !string.IsNullOrEmpty(t.text) && t.color.a > 0)
                 Console.WriteLine("text " + go.name + ": " + t.text.Replace("\n", " / ") + (t.fontSize != 14 ? " [size " + t.fontSize + "]" : ""));
@@ -128,9 +144,9 @@ public static class Host
             if (go.GetComponent<VirtualJoystick>() != null || go.GetComponent<AbilityButtonTriggers>() != null)
                 Console.WriteLine("control " + go.name + " at " + (Vector2)go.transform.position + (go.transform.childCount > 0 ? " knob " + ((RectTransform)go.transform.GetChild(0)).anchoredPosition : ""));
             if (go.GetComponent<Health>() is Health h)
-                Console.WriteLine("player " + go.GetComponent<Name>()._name + " at " + (Vector2)go.transform.position + " health " + h.currentHealth + "/" + h.maxHealth + " score " + go.GetComponent<PlayerController>().score + " skin " + go.GetComponent<SpriteRenderer>().sprite);
+                Console.WriteLine("player " + go.GetComponent<Name>()._name + " at " + (Vector2)go.transform.position + " health " + h.currentHealth + "/" + h.maxHealth + " bar " + h.healthBar.value + " score " + go.GetComponent<PlayerController>().score + Look(go));
             if (go.GetComponent<BotHealth>() is BotHealth bh)
-                Console.WriteLine("bot " + go.GetComponent<Name>()._name + " at " + (Vector2)go.transform.position + " health " + bh.currentHealth + "/" + bh.maxHealth + " score " + go.GetComponent<BotController>().score);
+                Console.WriteLine("bot " + go.GetComponent<Name>()._name + " at " + (Vector2)go.transform.position + " health " + bh.currentHealth + "/" + bh.maxHealth + " bar " + bh.healthBar.value + " score " + go.GetComponent<BotController>().score + Look(go));
         }
     }
 }
