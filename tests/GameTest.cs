@@ -11,13 +11,13 @@ public abstract class GameTest : IDisposable
 {
     readonly string prefs = Path.GetTempFileName();
 
+    protected GameTest() { File.Delete(prefs); }
+
     protected void Start(params string[] settings)
     {
-        Engine.Reset();
+        Dispose();
         Host.Setup(new[] { "--prefs", prefs }.Concat(settings).ToArray());
     }
-
-    protected GameTest() { File.Delete(prefs); }
 
     /// <summary>Runs the lines through the start and returns what it printed.</summary>
     protected string Type(params string[] lines)
@@ -30,13 +30,21 @@ public abstract class GameTest : IDisposable
         return output.ToString();
     }
 
-    protected static GameObject Find(string name) => GameObject.Find(name);
+    protected static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
+    protected static GameObject Player => GameObject.FindGameObjectWithTag("Player");
+    protected static GameObject[] Bots => GameObject.FindGameObjectsWithTag("Bot");
+
+    /// <summary>Logged in, in the arena, past the 3 s of spawn protection unless asked otherwise.</summary>
+    protected void EnterArena(float seconds = 3.2f)
+    {
+        Start();
+        Type("wait 1", "tap PlayButton", "wait " + seconds);
+    }
 
     public void Dispose()
     {
         Host.master?.Stop();
         Host.master = null;
         Engine.Reset();
-        File.Delete(prefs);
     }
 }
