@@ -109,6 +109,7 @@ public class ArenaTests : GameTest
         int score = bot.GetComponent<BotController>().score;
         string name = bot.GetComponent<Name>()._name;
         bot.GetComponent<BotHealth>().CallCmd_TakeDamage(1000, Player);
+        Assert.NotNull(GameObject.Find("Explosion(Clone)"));
         Type("wait 0.02");
         Assert.True(bot == null);
         Assert.Equal(score / 2, Player.GetComponent<PlayerController>().score);
