@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads' InterstitialAd: loading only marks it loaded, and Show shows no real ad.
+// Stand-in for Google Mobile Ads' InterstitialAd: loading only marks it loaded, and Show shows no real ad, once per load.
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -23,8 +23,12 @@ namespace GoogleMobileAds.Api
             return loaded;
         }
 
+        // Once per load.
         public void Show()
         {
+            if (!loaded)
+                return;
+            loaded = false;
             Debug.Log("[ads] Google Mobile Ads stand-in showed no interstitial ad (unit " + adUnitId + ")");
         }
     }
