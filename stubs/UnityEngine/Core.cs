@@ -208,7 +208,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime => Engine.frameTime;
-        public static float fixedDeltaTime => Engine.frameTime;
     }
 
     public static class Application
@@ -297,7 +296,6 @@ namespace UnityEngine
         internal static bool loading;
         public static bool quitRequested;
         public static float frameTime = 0.02f;
-        public static int frameCount;
         public static event Action frameEnded;
 
         public static IEnumerable<GameObject> SceneObjects => objects.Where(g => g.activeInHierarchy);
@@ -490,7 +488,6 @@ namespace UnityEngine
             RunRoutines(true);
             foreach (var d in destroyQueue.Where(d => d.at <= Time.time + 1e-4f).ToList()) { destroyQueue.Remove(d); DestroyNow(d.obj); }
             Input.keysDown.Clear();
-            frameCount++;
         }
 
         /// <summary>Runs frames for the given simulated seconds.</summary>

@@ -121,7 +121,6 @@ namespace UnityEngine.Networking
         public NetworkWriter() { writer = new BinaryWriter(stream); }
 
         public byte[] ToArray() => stream.ToArray();
-        public void Write(byte value) => writer.Write(value);
         public void Write(short value) => writer.Write(value);
         public void Write(ushort value) => writer.Write(value);
         public void Write(int value) => writer.Write(value);
@@ -160,7 +159,6 @@ namespace UnityEngine.Networking
         readonly BinaryReader reader;
         public NetworkReader(byte[] buffer) { reader = new BinaryReader(new MemoryStream(buffer)); }
 
-        public byte ReadByte() => reader.ReadByte();
         public short ReadInt16() => reader.ReadInt16();
         public ushort ReadUInt16() => reader.ReadUInt16();
         public int ReadInt32() => reader.ReadInt32();

@@ -52,7 +52,6 @@ namespace UnityEngine
 
         public int positionCount { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class AudioSource : Behaviour
