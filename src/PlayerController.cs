@@ -95,7 +95,8 @@ public class PlayerController : NetworkBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!isLocalPlayer)
+        // Once Health has hidden the dead ship, it takes no more input.
+        if (!isLocalPlayer || isHidden)
         {
             return;
         }
@@ -341,8 +342,9 @@ public class PlayerController : NetworkBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        // Pickups live in the local player's own pool, so only its copy collects them.
-        if (!isLocalPlayer)
+        // Pickups live in the local player's own pool, so only its copy collects them, while it is
+        // not hidden.
+        if (!isLocalPlayer || isHidden)
         {
             return;
         }

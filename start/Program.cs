@@ -14,11 +14,12 @@ public static class Host
     public static MasterServer master;
     static readonly HashSet<GameObject> held = new HashSet<GameObject>();
 
-    /// <summary>Settings: --prefs FILE, --master on|off, --game-address IP, --room N, --property NAME=VALUE (repeatable).</summary>
+    /// <summary>Settings: --prefs FILE, --master on|off, --game-version V, --room N, --property NAME=VALUE (repeatable).</summary>
     public static void Setup(string[] args)
     {
         var properties = new Dictionary<string, string>();
-        string address = "127.0.0.1", masterOn = "on";
+        string masterOn = "on";
+        float gameVersion = 1.17f;
         int room = 20;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
@@ -26,7 +27,7 @@ public static class Host
             {
                 case "--prefs": PlayerPrefs.path = args[i + 1]; break;
                 case "--master": masterOn = args[i + 1]; break;
-                case "--game-address": address = args[i + 1]; break;
+                case "--game-version": gameVersion = F(args[i + 1]); break;
                 case "--room": room = int.Parse(args[i + 1]); break;
                 case "--property": string[] p = args[i + 1].Split('=', 2); properties[p[0]] = p[1]; break;
                 default: throw new ArgumentException("unknown setting " + args[i]);
@@ -34,10 +35,10 @@ public static class Host
         }
         if (masterOn == "on")
         {
-            master = new MasterServer(MasterServer.DefaultPort, address, 7777, room, properties);
+            master = new MasterServer(MasterServer.DefaultPort, 7777, room, properties);
             master.Start();
         }
-        Scenes.Setup();
+        Scenes.Setup(gameVersion);
         SceneManager.LoadScene("Client_Start");
         Engine.Step();
     }
@@ -139,8 +140,9 @@ public static class Host
         foreach (GameObject go in shown)
         {
             if (go.GetComponent<Text>() is Text t && !string.IsNullOrEmpty(t.text) && t.color.a > 0)
-                Console.WriteLine("text " + go.name + ": " + t.text.Replace("\n", " / ") + (t.fontSize != 14 ? " [size " + t.fontSize + "]" : ""));
-            if (go.GetComponent<Slider>() is Slider s && go.GetComponent<UIFixTransform>() == null) Console.WriteLine("slider " + go.name + ": " + s.value);
+                Console.WriteLine("text " + go.name + ": " + t.text.Replace("\n", " / ") + (t.fontSize != 14 ? " [size " + t.fontSize + "]" : "")
+                    + (go.transform.parent?.GetComponent<UIFixTransform>() != null ? " at " + (Vector2)go.transform.position : ""));
+            if (go.GetComponent<Slider>() is Slider s && go.transform.parent?.GetComponent<UIFixTransform>() == null) Console.WriteLine("slider " + go.name + ": " + s.value);
             if (go.GetComponent<VirtualJoystick>() != null || go.GetComponent<AbilityButtonTriggers>() != null)
                 Console.WriteLine("control " + go.name + " at " + (Vector2)go.transform.position + (go.transform.childCount > 0 ? " knob " + ((RectTransform)go.transform.GetChild(0)).anchoredPosition : ""));
             if (go.GetComponent<Health>() is Health h)

@@ -11,6 +11,7 @@ public static class Scenes
 {
     public static readonly string[] Colours = { "Blue", "Green", "Mix", "Orange", "Red" };
     static GameObject bullet, explosion, bulletExplosion, muzzle, pickup, bot, player;
+    static float version;
 
     static GameObject Make(string name, Transform parent = null, params Type[] types)
     {
@@ -51,9 +52,10 @@ public static class Scenes
         return c;
     }
 
-    /// <summary>Builds the prefabs (once), the NetworkManager, and registers the three scenes.</summary>
-    public static void Setup()
+    /// <summary>Builds the prefabs (once), the NetworkManager, and registers the three scenes; the game server has that version.</summary>
+    public static void Setup(float gameVersion)
     {
+        version = gameVersion;
         Engine.BeginLoad();
         bulletExplosion = Make("BulletExplosion", null, typeof(SpriteRenderer), typeof(ExplosionScript2));
         bulletExplosion.tag = "BulletExplo";
@@ -88,13 +90,14 @@ public static class Scenes
         Make("BorderPos", ship.transform, typeof(SpriteRenderer));
         Transform[] spawns = Enumerable.Range(0, 15).Select(i => Make("BulletSpawnPos" + i, ship.transform).transform).ToArray();
         for (int i = 0; i < spawns.Length; i++) spawns[i].localPosition = new Vector3(0, -0.15f - 0.005f * i, 0);
-        Slider bar = Ui("HealthBar", ship.transform, 0, -0.3f, 0.4f, 0.05f, typeof(Slider), typeof(UIFixTransform)).GetComponent<Slider>();
+        With<SpriteRenderer>(ship, r => r.sprite = new Sprite("Blue 0"));
+        // The bar and labels keep upright above the ship: their holder carries the one UIFixTransform.
+        Transform labels = Make("ShipCanvas", ship.transform, typeof(UIFixTransform)).transform;
+        Slider bar = Ui("HealthBar", labels, 0, -0.3f, 0.4f, 0.05f, typeof(Slider)).GetComponent<Slider>();
         bar.maxValue = 100;
         bar.value = 100;
-        Text nameText = Label("NameLabel", ship.transform, "", 0, 0.3f);
-        nameText.gameObject.AddComponent<UIFixTransform>();
-        Text scoreText = Label("ScoreLabel", ship.transform, "", 0, 0.4f);
-        scoreText.gameObject.AddComponent<UIFixTransform>();
+        Text nameText = Label("NameLabel", labels, "", 0, 0.3f);
+        Text scoreText = Label("ScoreLabel", labels, "", 0, 0.4f);
         With<Name>(ship, n => n.nameText = nameText);
         if (tag == "Bot")
         {
@@ -199,6 +202,7 @@ public static class Scenes
         settings.checkBoxChecked = Label("Checkmark", settingsScreen.transform, "X", 200, 0).gameObject;
         settings.musicSlider = Ui("MusicSlider", settingsScreen.transform, 0, 100, 300, 20, typeof(Slider)).GetComponent<Slider>();
         settings.sfxSlider = Ui("SFXSlider", settingsScreen.transform, 0, 50, 300, 20, typeof(Slider)).GetComponent<Slider>();
+        settings.musicSlider.value = settings.sfxSlider.value = 1;
         settings.musicSlider.onValueChanged.AddListener(v => settings.SetMusicVolume());
         settings.sfxSlider.onValueChanged.AddListener(v => settings.SetSFXVolume());
         Button("FlipControlsButton", settingsScreen.transform, 0, 0, settings.FlipControls);
@@ -220,7 +224,7 @@ public static class Scenes
         cam.AddComponent<VignetteAndChromaticAberration>();
         Make("RadarCamera", null, typeof(Camera), typeof(RadarCameraFollow));
         Make("RadarCircle", null, typeof(RadarCircleFollow), typeof(RadarKeepScale));
-        Make("Version", null, typeof(NetworkIdentity), typeof(GameVersion)).tag = "Version";
+        With<GameVersion>(Make("Version", null, typeof(NetworkIdentity), typeof(GameVersion)), v => v.version = version).gameObject.tag = "Version";
         GameObject board = Ui("LeaderboardCanvas", null, 1150, 600, 200, 200, typeof(NetworkIdentity), typeof(GlobalLeaderboard));
         board.GetComponent<GlobalLeaderboard>().text = Enumerable.Range(1, 5).Select(i => Label("Leaderboard" + i, board.transform, "", 0, -30 * i)).ToArray();
         Label("#LocalPlayer", null, "", 1150, 400);

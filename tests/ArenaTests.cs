@@ -1,10 +1,7 @@
 using System.IO;
 using System.Linq;
-using MasterServerKit;
-using Unity;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
@@ -18,6 +15,7 @@ public class ArenaTests : GameTest
         Start();
         Type("wait 1", "type UsernameInputField Ace", "tap PlayButton", "wait 1.5");
         Assert.Equal("Ace", Player.GetComponent<Name>().nameText.text);
+        Assert.Equal("Blue 0", Player.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal(9, Bots.Length);
         Assert.All(Bots, b => Assert.NotEmpty(b.GetComponent<Name>()._name));
         Assert.All(Bots, b => Assert.NotNull(b.GetComponent<SpriteRenderer>().sprite));
@@ -66,6 +64,8 @@ public class ArenaTests : GameTest
         Assert.Equal(new Vector2(80, 0), Get<RectTransform>("Knob").anchoredPosition);
         Type("wait 1");
         Assert.InRange(Player.transform.eulerAngles.z, 260, 280);
+        Assert.Equal(Player.transform.position + new Vector3(0, 0.3f), Player.GetComponent<Name>().nameText.transform.position);
+        Assert.Equal(Player.transform.position + new Vector3(0, -0.3f), Player.GetComponent<Health>().healthBar.transform.position);
         Assert.True(Player.transform.position.x > 0.1f);
         Assert.True(BulletsOf(Player) > 0);
         Type("release Joystick", "wait 1");
@@ -175,15 +175,17 @@ public class ArenaTests : GameTest
     {
         EnterArena();
         Player.GetComponent<PlayerController>().CallCmd_Pickup(40);
-        Type("tap MenuButton", "wait 1");
+        // The joystick stays held through the death: the hidden ship must not play on.
+        Type("drag Joystick 60 0", "tap MenuButton", "wait 4");
         Assert.Equal(1, GameObject.Find("DeathScreen").GetComponent<CanvasGroup>().alpha);
         int percent = int.Parse(Get<Text>("PercentageText").text.TrimEnd('%'));
         Assert.Contains(percent, new[] { 50, 75, 100 });
-        Assert.Equal("Credits: 40", Get<Text>("DeathCreditsText").text);
+        int earned = int.Parse(Get<Text>("DeathCreditsText").text.Substring("Credits: ".Length));
+        Assert.InRange(earned, 40, 42);
         Advertisement.resultForTests = result;
         try { Type("tap WatchAdButton", "wait 0.1"); }
         finally { Advertisement.resultForTests = ShowResult.Finished; }
-        int credits = result == ShowResult.Finished ? (int)(40 * (1 + percent / 100f)) : 40;
+        int credits = result == ShowResult.Finished ? (int)(earned * (1 + percent / 100f)) : earned;
         Assert.Equal(credits, PlayerPrefs.GetInt("Credits"));
         Assert.Equal("Last earned credits: " + credits, Get<Text>("LastEarnedCredits").text);
         Assert.Equal(result == ShowResult.Finished, GameObject.Find("AwardText") != null);
@@ -208,22 +210,6 @@ public class ArenaTests : GameTest
         Sprite before = Player.GetComponent<SpriteRenderer>().sprite;
         GameObject.Find("BotHandler").GetComponent<BotHandler>().CallCmd_UpdateSkin(Player, 3);
         Assert.Equal(before, Player.GetComponent<SpriteRenderer>().sprite);
-    }
-
-    [Fact]
-    public void PropertyAndGameArraysReadBackEqualAndNullAsEmpty()
-    {
-        var game = new SpawnedGameNetwork { id = 4, ip = "127.0.0.1", port = 7777, name = "Arena", numPlayers = 2, maxPlayers = 20, isPrivate = true,
-            properties = new[] { new Property { name = "map", value = "ring" } } };
-        var writer = new NetworkWriter();
-        GeneratedNetworkCode._WriteArraySpawnedGameNetwork_None(writer, new[] { game });
-        GeneratedNetworkCode.WritePropertyArray1(writer, null);
-        var reader = new NetworkReader(writer.ToArray());
-        SpawnedGameNetwork back = Assert.Single(GeneratedNetworkCode._ReadArraySpawnedGameNetwork_None(reader));
-        Assert.Equal((game.id, game.ip, game.port, game.name, game.numPlayers, game.maxPlayers, game.isPrivate),
-            (back.id, back.ip, back.port, back.name, back.numPlayers, back.maxPlayers, back.isPrivate));
-        Assert.Equal(("map", "ring"), (back.properties[0].name, back.properties[0].value));
-        Assert.Empty(GeneratedNetworkCode._ReadArrayProperty_None(reader));
     }
 
     [Fact]

@@ -69,14 +69,14 @@ public class LobbyTests : GameTest
     public void SettingsAndNameAreThereInASecondRunAndAfterAGame()
     {
         Start();
-        Type("wait 1", "tap SettingsButton", "slide MusicSlider 0.3", "slide SFXSlider 0.6", "tap FlipControlsButton", "key Escape",
+        Type("wait 1", "tap SettingsButton", "slide MusicSlider 0", "slide SFXSlider 0.6", "tap FlipControlsButton", "key Escape",
             "type UsernameInputField Ace", "tap PlayButton", "wait 1", "tap ExitButton", "wait 1");
         Assert.Equal("Ace", Get<InputField>("UsernameInputField").text);
         Start();
         Type("wait 1", "tap SettingsButton", "wait 0.1");
-        Assert.Equal(0.3f, Get<Slider>("MusicSlider").value);
+        Assert.Equal(0, Get<Slider>("MusicSlider").value);
         Assert.Equal(0.6f, Get<Slider>("SFXSlider").value);
-        Assert.Equal(0.3f, Get<AudioSource>("Main Camera").volume);
+        Assert.Equal(0, Get<AudioSource>("Main Camera").volume);
         Assert.NotNull(GameObject.Find("Checkmark"));
         Assert.Equal("Ace", Get<Text>("Text").text);
         Assert.Equal("Ace", Get<UsernameInput>("Username").username);
@@ -90,6 +90,17 @@ public class LobbyTests : GameTest
         Assert.Single(WindowManager.openWindows);
         Assert.Contains("dialog Client_AlertDialog: ERROR: No available games.", screen);
         Assert.Contains("== scene Client_Lobby", screen);
+    }
+
+    [Fact]
+    public void AnotherServerVersionSendsThePlayerBackWithOneAlertAndUncounted()
+    {
+        Start("--game-version", "1.18");
+        string screen = Type("wait 1", "tap PlayButton", "wait 1", "show");
+        Assert.Contains("== scene Client_Lobby", screen);
+        Assert.Contains("dialog Client_AlertDialog: ERROR: Please update the game", screen);
+        Assert.Single(WindowManager.openWindows);
+        Assert.Equal(0, Host.master.numPlayers);
     }
 
     [Fact]

@@ -10,7 +10,7 @@ namespace MasterServerKit
         public const int DefaultPort = 8000;
 
         public readonly int port;
-        // The one game server this master server knows: this process's own UNET host.
+        // The one game server this master server knows: this process's own UNET host, on this machine.
         public readonly SpawnedGameNetwork gameServer;
 
         private readonly Dictionary<string, string> properties;
@@ -20,20 +20,17 @@ namespace MasterServerKit
         private int guestsLoggedIn;
         private bool running;
 
-        public MasterServer(int port, string gameServerAddress, int gameServerPort, int maxPlayers, Dictionary<string, string> properties)
+        public MasterServer(int port, int gameServerPort, int maxPlayers, Dictionary<string, string> properties)
         {
             this.port = port;
             this.properties = properties ?? new Dictionary<string, string>();
             gameServer = new SpawnedGameNetwork
             {
-                id = 1, ip = gameServerAddress, port = gameServerPort, name = "Game server",
+                id = 1, ip = "127.0.0.1", port = gameServerPort, name = "Game server",
                 maxPlayers = maxPlayers, properties = new Property[0]
             };
         }
 
-        // Guests logged in over the master connection, and players who joined the game server (by the name they sent).
-        public IEnumerable<string> guestNames { get { return guests.Values; } }
-        public IEnumerable<string> playerNames { get { return players.Values; } }
         public int numPlayers { get { return gameServer.numPlayers; } }
 
         // Listens on the port; false when it cannot.

@@ -350,7 +350,8 @@ namespace UnityEngine.Networking
             });
         }
 
-        internal void ConnectLocal(NetworkServerSimple server) => Engine.Post(() => server.Accept(this, true));
+        // Opens next frame, unless the client has stopped by then.
+        internal void ConnectLocal(NetworkServerSimple server) => Engine.Post(() => { if (active) server.Accept(this, true); });
 
         public void Disconnect()
         {
