@@ -224,7 +224,7 @@ public static class Scenes
         cam.AddComponent<VignetteAndChromaticAberration>();
         Make("RadarCamera", null, typeof(Camera), typeof(RadarCameraFollow));
         Make("RadarCircle", null, typeof(RadarCircleFollow), typeof(RadarKeepScale));
-        With<GameVersion>(Make("Version", null, typeof(NetworkIdentity), typeof(GameVersion)), v => v.version = version).gameObject.tag = "Version";
+        With<GameVersion>(Make("Version", null, typeof(NetworkIdentity)), v => v.version = version).gameObject.tag = "Version";
         GameObject board = Ui("LeaderboardCanvas", null, 1150, 600, 200, 200, typeof(NetworkIdentity), typeof(GlobalLeaderboard));
         board.GetComponent<GlobalLeaderboard>().text = Enumerable.Range(1, 5).Select(i => Label("Leaderboard" + i, board.transform, "", 0, -30 * i)).ToArray();
         Label("#LocalPlayer", null, "", 1150, 400);
