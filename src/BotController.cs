@@ -50,10 +50,11 @@ public class BotController : NetworkBehaviour
     void Start()
     {
         // Runs on every instance before the server check, since the client RPCs read
-        // muzzleSpawnPos and the synced index.
+        // muzzleSpawnPos, the synced index and botHandler's skins.
         muzzleSpawnPos = bulletSpawnPos = bulletSpawnPositions[bulletSpawnPosIndex];
         
         health = GetComponent<BotHealth>();
+        botHandler = GameObject.Find("BotHandler").GetComponent<BotHandler>();
 
         // Movement, targeting and shooting run only on the server; clients learn of them through
         // RPCs and SyncVars.
@@ -61,8 +62,6 @@ public class BotController : NetworkBehaviour
         {
             return;
         }
-
-        botHandler = GameObject.Find("BotHandler").GetComponent<BotHandler>();
 
         // Seeds the global Random, which affects every other caller of UnityEngine.Random too.
         Random.InitState(initState);
@@ -372,12 +371,12 @@ public class BotController : NetworkBehaviour
         }
         
         // Call RPC
-        Rpc_ShootBullet(bullet.transform.position, bullet.transform.rotation, dmg);
+        Rpc_ShootBullet(bullet.transform.position, bullet.transform.rotation, dmg, knockback);
         Destroy(bullet, 0.8f);
     }
 
     [ClientRpc]
-    private void Rpc_ShootBullet(Vector3 pos, Quaternion rot, float dmg)
+    private void Rpc_ShootBullet(Vector3 pos, Quaternion rot, float dmg, bool knockback)
     {
         // The host already made the server bullet, so it skips the visual copy.
         if (isServer || orangeMuzzleObject == null || muzzleSpawnPos == null)

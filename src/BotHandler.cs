@@ -166,7 +166,7 @@ public class BotHandler : NetworkBehaviour
             botController.skinIndex = skinIndex;
             botController.NetworkbulletSpawnPosIndex = skinIndex;
             botController.skinColor = skinColorString;
-            botController.initState = (int)Random.value ^ (int)Random.value;
+            botController.initState = Random.Range(int.MinValue, int.MaxValue);
 
             botController.Pickup(Random.Range(0, 80));
 
@@ -177,9 +177,9 @@ public class BotHandler : NetworkBehaviour
             spawnedBots.Add(bot);
             NetworkServer.Spawn(bot);
 
-            // On a host this runs the command directly, which validates the index and then
-            // broadcasts the skin to all clients.
-            CallCmd_UpdateSkin(bot, skinIndex);
+            // Runs the command directly on the server, host or dedicated, which validates the
+            // index and then broadcasts the skin to all clients.
+            Cmd_UpdateSkin(bot, skinIndex);
         }
     }
 
@@ -201,13 +201,13 @@ public class BotHandler : NetworkBehaviour
         if (bot != null && !spawnedBots.Contains(bot))
             return;
 
-        // Uses the current shared skinColor, not a per-bot colour. The check must match the one in
-        // Rpc_UpdateSkin so both sides accept the same indices.
+        // Uses the current shared skinColor, not a per-bot colour, and sends it with the call. The
+        // check must match the one in Rpc_UpdateSkin so both sides accept the same indices.
         Sprite[] skins = SkinsForColor(skinColor);
         if (skins == null || skinIndex < 0 || skinIndex >= skins.Length)
             return;
 
-        CallRpc_UpdateSkin(bot, skinIndex);
+        CallRpc_UpdateSkin(bot, skinIndex, skinColor);
     }
 
     /// <summary>
@@ -228,7 +228,7 @@ public class BotHandler : NetworkBehaviour
     }
 
     [ClientRpc]
-    public void Rpc_UpdateSkin(GameObject bot, int skinIndex)
+    public void Rpc_UpdateSkin(GameObject bot, int skinIndex, int color)
     {
         // A null bot reapplies each tracked bot's existing sprite.
         if (bot == null)
@@ -240,8 +240,8 @@ public class BotHandler : NetworkBehaviour
         }
         else
         {
-            // The colour comes from the SyncVar as it stands on this client when the call arrives.
-            Sprite[] skins = SkinsForColor(skinColor);
+            // The colour comes with the call, as it stood on the server for this bot.
+            Sprite[] skins = SkinsForColor(color);
             SpriteRenderer spriteRenderer = bot.GetComponent<SpriteRenderer>();
             if (skins != null && spriteRenderer != null && skinIndex >= 0 && skinIndex < skins.Length)
             {
@@ -434,11 +434,11 @@ public class BotHandler : NetworkBehaviour
         if (!NetworkClient.active) {
             Debug.LogError ((object)"RPC Rpc_UpdateSkin called on server.");
         } else {
-            ((BotHandler)obj).Rpc_UpdateSkin (reader.ReadGameObject (), (int)reader.ReadPackedUInt32 ());
+            ((BotHandler)obj).Rpc_UpdateSkin (reader.ReadGameObject (), (int)reader.ReadPackedUInt32 (), (int)reader.ReadPackedUInt32 ());
         }
     }
 
-    public void CallRpc_UpdateSkin (GameObject bot, int skinIndex)
+    public void CallRpc_UpdateSkin (GameObject bot, int skinIndex, int color)
     {
         if (!NetworkServer.active) {
             Debug.LogError ((object)"RPC Function Rpc_UpdateSkin called on client.");
@@ -451,6 +451,7 @@ public class BotHandler : NetworkBehaviour
             networkWriter.Write (GetComponent<NetworkIdentity> ().netId);
             networkWriter.Write (bot);
             networkWriter.WritePackedUInt32 ((uint)skinIndex);
+            networkWriter.WritePackedUInt32 ((uint)color);
             SendRPCInternal (networkWriter, 0, "Rpc_UpdateSkin");
         }
     }

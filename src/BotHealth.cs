@@ -39,7 +39,7 @@ public class BotHealth : NetworkBehaviour {
         if (!isServer)
             return;
 
-        if (!delayed)
+        if (!delayed || currentHealth <= 0)
             return;
 
         currentHealth -= amount;
@@ -73,7 +73,7 @@ public class BotHealth : NetworkBehaviour {
         if (!isServer)
             return;
 
-        if (!delayed)
+        if (!delayed || currentHealth <= 0)
             return;
 
         currentHealth -= amount;

@@ -11,6 +11,7 @@ public class ClientPickupSpawner : NetworkBehaviour {
 
 	int numOfObjects = 200;
 	float radius = 3f;
+	int onScreenTries;
 
 	List<GameObject> spawnedPickups = new List<GameObject>();
 
@@ -42,10 +43,12 @@ public class ClientPickupSpawner : NetworkBehaviour {
 		Vector3 screenPoint = Camera.main.WorldToViewportPoint (pos);
 		bool onScreen = screenPoint.z > 0 && screenPoint.x > 0 && screenPoint.x < 1 && screenPoint.y > 0 && screenPoint.y < 1;
 		
-		if (onScreen && !spawnOnScreen) {
+		//when the whole circle is on screen, no point is off it, so after 100 tries it spawns anyway
+		if (onScreen && !spawnOnScreen && onScreenTries++ < 100) {
 			SpawnPickup (spawnOnScreen);
 			return;
 		}
+		onScreenTries = 0;
 
 		//get object from the pickup pool
 		GameObject pickup = pool.GetObjectForType("Pickup", true);
@@ -73,7 +76,8 @@ public class ClientPickupSpawner : NetworkBehaviour {
 				foreach (Collider2D col in objs)
 					nearbyObjs.Add (col.gameObject);
 
-				for (int i = 0; i < spawnedPickups.Count; i++) {
+				//backwards, so removing one skips none and the respawned ones added at the end are not checked again
+				for (int i = spawnedPickups.Count - 1; i >= 0; i--) {
 
 					//if spawnedPickups item is not in the objs collider array, deactive and respawn;
 					if (!nearbyObjs.Contains (spawnedPickups [i])) {

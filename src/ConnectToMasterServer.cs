@@ -26,6 +26,7 @@ public class ConnectToMasterServer : MonoBehaviour {
             }, (MasterServerKit.LoginError error) =>
             {
                 MasterServerKit.WindowManager.Instance.CloseWindow("Client_LoadingDialog");
+                errorText.SetActive(true);
             });
         },
           () =>

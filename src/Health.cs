@@ -68,7 +68,7 @@ public class Health : NetworkBehaviour
 		}
 	} [Command] public void Cmd_TakeDamage(float amount, GameObject transferTo) {
 		if (!isServer) return;
-		if (delayed) {
+		if (delayed && currentHealth > 0) {
 			currentHealth = currentHealth - amount;
 			if (currentHealth <= 0) {
 				if (transferTo != null && transferTo.tag == "Player") {

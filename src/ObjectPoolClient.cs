@@ -15,7 +15,7 @@ public class ObjectPoolClient : NetworkBehaviour
 	//A gameobject to act as the parent to the pooled objects
 	protected GameObject containerObject;
 	
-	void Awake()
+	public override void OnStartLocalPlayer()
 	{
         if (!isLocalPlayer)
             return;
@@ -87,7 +87,10 @@ public class ObjectPoolClient : NetworkBehaviour
 				}
 				else if(!onlyPooled)
 				{
-					return Instantiate(objectPrefabs[i]) as GameObject;
+					// Named as in Start, so PoolObject can take the copy back.
+					GameObject newObj = Instantiate(objectPrefabs[i]) as GameObject;
+					newObj.name = objectPrefabs[i].name;
+					return newObj;
 				}
 				break;
 			}

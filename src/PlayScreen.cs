@@ -135,7 +135,8 @@ public class PlayScreen : MonoBehaviour {
 
 
 	/// <summary>
-	/// The flag ignores repeated presses so only one join request goes out.
+	/// The flag ignores repeated presses so only one join request goes out; a failed request
+	/// clears it for the next try.
 	/// </summary>
 	public void OnPlayNowButtonPressed()
     {
@@ -156,7 +157,7 @@ public class PlayScreen : MonoBehaviour {
                 JoinGameServer (ip, port);
             }, (error) => 
             {
-				
+                playButtonPressed = false;
                 WindowManager.Instance.CloseWindow("Client_LoadingDialog");
                 WindowUtils.OpenAlertDialog("ERROR", "No available games.");
             });

@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class UIFixTransform : MonoBehaviour {
 
-    static Quaternion rotation;
-    static Vector3 pos;
+    Quaternion rotation;
+    Vector3 pos;
     private void Start()
     {
         rotation = transform.rotation;

@@ -28,7 +28,8 @@ public class UpdateAllClients : NetworkBehaviour {
 			// Hidden players are deactivated instead of refreshed.
 			if (!pController.isHidden) {
 				Health pHealth = player.GetComponent<Health>();
-				pHealth.CallCmd_UpdateHealth();
+				pHealth.healthBar.maxValue = pHealth.maxHealth;
+				pHealth.healthBar.value = pHealth.currentHealth;
 
 				Name pName = player.GetComponent<Name>();
 				pName.nameText.text = pName._name;

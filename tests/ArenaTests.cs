@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -96,6 +97,7 @@ public class ArenaTests : GameTest
         Assert.Equal(1, Player.GetComponent<PlayerController>().score);
         Player.transform.position += new Vector3(2, 0, 0);
         Type("wait 2.5");
+        Assert.Same(Player.GetComponent<ObjectPoolClient>(), ObjectPoolClient.instance);
         var pool = Player.GetComponent<ObjectPoolClient>().pooledObjects[0];
         Assert.Equal(pool.Count, pool.Distinct().Count());
         Assert.Equal(200, GameObject.FindGameObjectsWithTag("Pickup").Length);
@@ -108,12 +110,19 @@ public class ArenaTests : GameTest
         GameObject bot = Bots[0];
         int score = bot.GetComponent<BotController>().score;
         string name = bot.GetComponent<Name>()._name;
+        // A second hit in the same frame, after the health reached zero, counts for nothing.
+        bot.GetComponent<BotHealth>().CallCmd_TakeDamage(1000, Player);
         bot.GetComponent<BotHealth>().CallCmd_TakeDamage(1000, Player);
         Assert.NotNull(GameObject.Find("Explosion(Clone)"));
         Type("wait 0.02");
         Assert.True(bot == null);
         Assert.Equal(score / 2, Player.GetComponent<PlayerController>().score);
         Assert.Equal("You killed " + name, Get<Text>("KillMessage").text);
+        int Explosions() => int.Parse(Regex.Match(Type("show"), @"(\d+) explosions").Groups[1].Value);
+        int explosions = Explosions();
+        Player.GetComponent<Health>().CallCmd_TakeDamage(100, Bots[0]);
+        Player.GetComponent<Health>().CallCmd_TakeDamage(100, Bots[0]);
+        Assert.Equal(explosions + 1, Explosions());
     }
 
     [Fact]

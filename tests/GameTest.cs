@@ -16,6 +16,8 @@ public abstract class GameTest : IDisposable
     protected void Start(params string[] settings)
     {
         Dispose();
+        // A fixed seed, so each test sees the same bots and pickups on every run.
+        UnityEngine.Random.InitState(5);
         Host.Setup(new[] { "--prefs", prefs }.Concat(settings).ToArray());
     }
 

@@ -90,6 +90,8 @@ public class LobbyTests : GameTest
         Assert.Single(WindowManager.openWindows);
         Assert.Contains("dialog Client_AlertDialog: ERROR: No available games.", screen);
         Assert.Contains("== scene Client_Lobby", screen);
+        // A failed request leaves the button free for another try.
+        Assert.Contains("[dialog] ERROR: No available games.", Type("tap PlayButton", "wait 0.2"));
     }
 
     [Fact]
