@@ -125,7 +125,7 @@ public class BotHandler : NetworkBehaviour
             if (spawnPosIndex >= 10)
                 spawnPosIndex = 0;
 
-            GameObject bot = Instantiate(botObject, spawnPositions[spawnPosIndex].transform.position, transform.rotation) as GameObject;
+            GameObject bot = Instantiate(botObject, spawnPositions[spawnPosIndex].transform.position, transform.rotation);
             spawnPosIndex++;
 
             // Random.Range with ints excludes the upper bound, so this is 0 to 14; every skins
@@ -376,7 +376,7 @@ public class BotHandler : NetworkBehaviour
     protected static void InvokeCmdCmd_RemoveBot (NetworkBehaviour obj, NetworkReader reader)
     {
         if (!NetworkServer.active) {
-            Debug.LogError ((object)"Command Cmd_RemoveBot called on client.");
+            Debug.LogError ("Command Cmd_RemoveBot called on client.");
         } else {
             ((BotHandler)obj).Cmd_RemoveBot ();
         }
@@ -385,7 +385,7 @@ public class BotHandler : NetworkBehaviour
     protected static void InvokeCmdCmd_UpdateSkin (NetworkBehaviour obj, NetworkReader reader)
     {
         if (!NetworkServer.active) {
-            Debug.LogError ((object)"Command Cmd_UpdateSkin called on client.");
+            Debug.LogError ("Command Cmd_UpdateSkin called on client.");
         } else {
             ((BotHandler)obj).Cmd_UpdateSkin (reader.ReadGameObject (), (int)reader.ReadPackedUInt32 ());
         }
@@ -394,7 +394,7 @@ public class BotHandler : NetworkBehaviour
     public void CallCmd_RemoveBot ()
     {
         if (!NetworkClient.active) {
-            Debug.LogError ((object)"Command function Cmd_RemoveBot called on server.");
+            Debug.LogError ("Command function Cmd_RemoveBot called on server.");
         } else if (isServer) {
             Cmd_RemoveBot ();
         } else {
@@ -412,7 +412,7 @@ public class BotHandler : NetworkBehaviour
     public void CallCmd_UpdateSkin (GameObject bot, int skinIndex)
     {
         if (!NetworkClient.active) {
-            Debug.LogError ((object)"Command function Cmd_UpdateSkin called on server.");
+            Debug.LogError ("Command function Cmd_UpdateSkin called on server.");
         } else if (isServer) {
             Cmd_UpdateSkin (bot, skinIndex);
         } else {
@@ -432,7 +432,7 @@ public class BotHandler : NetworkBehaviour
     protected static void InvokeRpcRpc_UpdateSkin (NetworkBehaviour obj, NetworkReader reader)
     {
         if (!NetworkClient.active) {
-            Debug.LogError ((object)"RPC Rpc_UpdateSkin called on server.");
+            Debug.LogError ("RPC Rpc_UpdateSkin called on server.");
         } else {
             ((BotHandler)obj).Rpc_UpdateSkin (reader.ReadGameObject (), (int)reader.ReadPackedUInt32 (), (int)reader.ReadPackedUInt32 ());
         }
@@ -441,7 +441,7 @@ public class BotHandler : NetworkBehaviour
     public void CallRpc_UpdateSkin (GameObject bot, int skinIndex, int color)
     {
         if (!NetworkServer.active) {
-            Debug.LogError ((object)"RPC Function Rpc_UpdateSkin called on client.");
+            Debug.LogError ("RPC Function Rpc_UpdateSkin called on client.");
         } else {
             NetworkWriter networkWriter = new NetworkWriter ();
             networkWriter.Write ((short)0);

@@ -173,7 +173,7 @@ public class BotHealth : NetworkBehaviour {
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_TakeDamage called on client.");
+            Debug.LogError("Command Cmd_TakeDamage called on client.");
         }
         else
         {
@@ -185,7 +185,7 @@ public class BotHealth : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_TakeDamage called on server.");
+            Debug.LogError("Command function Cmd_TakeDamage called on server.");
         }
         else if (isServer)
         {

@@ -62,7 +62,7 @@ public class GlobalLeaderboard : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_UpdateLeaderboard called on client.");
+            Debug.LogError("Command Cmd_UpdateLeaderboard called on client.");
         }
         else
         {
@@ -74,7 +74,7 @@ public class GlobalLeaderboard : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_ResetAll called on client.");
+            Debug.LogError("Command Cmd_ResetAll called on client.");
         }
         else
         {
@@ -86,7 +86,7 @@ public class GlobalLeaderboard : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_UpdateLeaderboard called on server.");
+            Debug.LogError("Command function Cmd_UpdateLeaderboard called on server.");
         }
         else if (isServer)
         {
@@ -109,7 +109,7 @@ public class GlobalLeaderboard : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_ResetAll called on server.");
+            Debug.LogError("Command function Cmd_ResetAll called on server.");
         }
         else if (isServer)
         {

@@ -58,7 +58,7 @@ public class Health : NetworkBehaviour
 		}
 	} void Update () {
 		if (isLocalPlayer && currentHealth <= 0 && delayed && !dead){
-			GameObject square = Instantiate(explosionSquare, transform.position, Quaternion.Euler(0,0,Random.Range(0, 360))) as GameObject;
+			GameObject square = Instantiate(explosionSquare, transform.position, Quaternion.Euler(0,0,Random.Range(0, 360)));
             square.transform.localScale = new Vector3(2, 2, 2);
 			PlayerPrefsX.SetBool ("TimeoutError", false);
 			StartCoroutine (DeathChromaticAbberation ());
@@ -96,7 +96,7 @@ public class Health : NetworkBehaviour
 			yield return new WaitForEndOfFrame ();
 		}
 	} [ClientRpc] void Rpc_SpawnExplosion(){
-		GameObject square = Instantiate(explosionSquare, transform.position, Quaternion.Euler(0,0,Random.Range(0, 360))) as GameObject;
+		GameObject square = Instantiate(explosionSquare, transform.position, Quaternion.Euler(0,0,Random.Range(0, 360)));
 		square.transform.localScale = new Vector3(2,2,2);
 	} [Command] void Cmd_Hide() {
 		gameObject.transform.localScale = new Vector3 (0, 0, 0);
@@ -154,10 +154,10 @@ public class Health : NetworkBehaviour
 					PlayerPrefs.SetInt ("LastGameCredits", GetComponent<PlayerController> ().score * 2);
 					break;
 					case 75:
-					PlayerPrefs.SetInt ("LastGameCredits", (int)((float)GetComponent<PlayerController> ().score * 1.75f));
+					PlayerPrefs.SetInt ("LastGameCredits", (int)(GetComponent<PlayerController> ().score * 1.75f));
 					break;
 					default:
-					PlayerPrefs.SetInt ("LastGameCredits", (int)((float)GetComponent<PlayerController> ().score * 1.5f));
+					PlayerPrefs.SetInt ("LastGameCredits", (int)(GetComponent<PlayerController> ().score * 1.5f));
 					break;
 				} PlayerPrefs.SetInt ("Credits", PlayerPrefs.GetInt("Credits") - GetComponent<PlayerController> ().score + PlayerPrefs.GetInt ("LastGameCredits"));
 				PlayerPrefs.SetInt ("FinishedAd", 1);
@@ -219,7 +219,7 @@ public class Health : NetworkBehaviour
 
 	protected static void InvokeCmdCmd_TakeDamage (NetworkBehaviour obj, NetworkReader reader) {
 		if (!NetworkServer.active) {
-			Debug.LogError ((object)"Command Cmd_TakeDamage called on client.");
+			Debug.LogError ("Command Cmd_TakeDamage called on client.");
 		} else {
 			((Health)obj).Cmd_TakeDamage (reader.ReadSingle (), reader.ReadGameObject ());
 		}
@@ -227,7 +227,7 @@ public class Health : NetworkBehaviour
 
 	protected static void InvokeCmdCmd_UpdateHealth (NetworkBehaviour obj, NetworkReader reader) {
 		if (!NetworkServer.active) {
-			Debug.LogError ((object)"Command Cmd_UpdateHealth called on client.");
+			Debug.LogError ("Command Cmd_UpdateHealth called on client.");
 		} else {
 			((Health)obj).Cmd_UpdateHealth ();
 		}
@@ -235,7 +235,7 @@ public class Health : NetworkBehaviour
 
 	public void CallCmd_TakeDamage (float amount, GameObject transferTo) {
 		if (!NetworkClient.active) {
-			Debug.LogError ((object)"Command function Cmd_TakeDamage called on server.");
+			Debug.LogError ("Command function Cmd_TakeDamage called on server.");
 		} else if (isServer) {
 			Cmd_TakeDamage (amount, transferTo);
 		} else {
@@ -252,7 +252,7 @@ public class Health : NetworkBehaviour
 
 	public void CallCmd_UpdateHealth () {
 		if (!NetworkClient.active) {
-			Debug.LogError ((object)"Command function Cmd_UpdateHealth called on server.");
+			Debug.LogError ("Command function Cmd_UpdateHealth called on server.");
 		} else if (isServer) {
 			Cmd_UpdateHealth ();
 		} else {

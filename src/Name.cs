@@ -77,7 +77,7 @@ public class Name : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_Name called on client.");
+            Debug.LogError("Command Cmd_Name called on client.");
         }
         else
         {
@@ -89,7 +89,7 @@ public class Name : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_Name called on server.");
+            Debug.LogError("Command function Cmd_Name called on server.");
         }
         else if (isServer)
         {
@@ -111,7 +111,7 @@ public class Name : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC Rpc_Name called on server.");
+            Debug.LogError("RPC Rpc_Name called on server.");
         }
         else
         {
@@ -123,7 +123,7 @@ public class Name : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"RPC Function Rpc_Name called on client.");
+            Debug.LogError("RPC Function Rpc_Name called on client.");
         }
         else
         {

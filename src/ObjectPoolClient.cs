@@ -50,7 +50,7 @@ public class ObjectPoolClient : NetworkBehaviour
 			
 			for(int n = 0; n < bufferAmount; n++)
 			{
-				GameObject newObj = Instantiate(objectPrefab) as GameObject;
+				GameObject newObj = Instantiate(objectPrefab);
 				// The name must equal the prefab's, because PoolObject finds the right list by
 				// name. Instantiate alone would add "(Clone)".
 				newObj.name = objectPrefab.name;
@@ -88,7 +88,7 @@ public class ObjectPoolClient : NetworkBehaviour
 				else if(!onlyPooled)
 				{
 					// Named as in Start, so PoolObject can take the copy back.
-					GameObject newObj = Instantiate(objectPrefabs[i]) as GameObject;
+					GameObject newObj = Instantiate(objectPrefabs[i]);
 					newObj.name = objectPrefabs[i].name;
 					return newObj;
 				}

@@ -375,7 +375,7 @@ public class PlayerController : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_Pickup called on client.");
+            Debug.LogError("Command Cmd_Pickup called on client.");
         }
         else
         {
@@ -387,7 +387,7 @@ public class PlayerController : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_ShowKillMessage called on client.");
+            Debug.LogError("Command Cmd_ShowKillMessage called on client.");
         }
         else
         {
@@ -399,7 +399,7 @@ public class PlayerController : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command Cmd_UpdateSkin called on client.");
+            Debug.LogError("Command Cmd_UpdateSkin called on client.");
         }
         else
         {
@@ -411,7 +411,7 @@ public class PlayerController : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_Pickup called on server.");
+            Debug.LogError("Command function Cmd_Pickup called on server.");
         }
         else if (isServer)
         {
@@ -434,7 +434,7 @@ public class PlayerController : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_ShowKillMessage called on server.");
+            Debug.LogError("Command function Cmd_ShowKillMessage called on server.");
         }
         else if (isServer)
         {
@@ -456,7 +456,7 @@ public class PlayerController : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function Cmd_UpdateSkin called on server.");
+            Debug.LogError("Command function Cmd_UpdateSkin called on server.");
         }
         else if (isServer)
         {
