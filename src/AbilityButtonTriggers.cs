@@ -46,7 +46,7 @@ public class AbilityButtonTriggers : MonoBehaviour, IDragHandler, IPointerUpHand
 
     public virtual void OnPointerUp(PointerEventData ped)
     {
-        transform.localScale = transform.localScale - new Vector3(0.2f, 0.2f, 0.0f); ;
+        transform.localScale = transform.localScale - new Vector3(0.2f, 0.2f, 0.0f);
         this.inputVector = Vector3.zero;
         this.activated = false;
     }

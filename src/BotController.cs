@@ -528,8 +528,7 @@ public class BotController : NetworkBehaviour
     Vector3 GetMouseDirection()
     {
         Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
-        Vector3 dir = (Input.mousePosition - screenPos).normalized;
-        return dir;
+        return (Input.mousePosition - screenPos).normalized;
     }
 
     public int NetworkbulletSpawnPosIndex

@@ -49,6 +49,6 @@ public class Bullet : MonoBehaviour {
 	}
 
     void SpawnExplosion() {
-        GameObject square = Instantiate(explosionSquare, transform.position, Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0, 360)));
+        Instantiate(explosionSquare, transform.position, Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0, 360)));
     }
 }

@@ -51,13 +51,11 @@ public class Leaderboard : NetworkBehaviour
         {
             if(player.CompareTag("Player"))
             {
-                PlayerController p = player.GetComponent<PlayerController>();
-                dict.Add(player, p.score);
+                dict.Add(player, player.GetComponent<PlayerController>().score);
             }
             else
             {
-                BotController bC = player.GetComponent<BotController>();
-                dict.Add(player, bC.score);
+                dict.Add(player, player.GetComponent<BotController>().score);
             }
         }
 
