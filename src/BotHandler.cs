@@ -317,34 +317,34 @@ public class BotHandler : NetworkBehaviour
     void GenerateName(GameObject bot)
     {
         // The first roll gives 1 or 2, and a 1 is rerolled into 2, so names always have two words.
-        int i = Random.Range(1, 3);
+        int wordCount = Random.Range(1, 3);
 
-        if (i == 1) {
-            i = Random.Range(2, 3);
+        if (wordCount == 1) {
+            wordCount = Random.Range(2, 3);
         }
 
         // 0, 1 or 2. A space goes before the word whose turn matches, so a 2 gives two words with
         // no space, for example "waffleking".
-        int rn = Random.Range(0, 3);
+        int spacedWord = Random.Range(0, 3);
 
-        for (int t = 0; t < i; t++) {
-            if (t == rn) {
+        for (int t = 0; t < wordCount; t++) {
+            if (t == spacedWord) {
                 bot.GetComponent<Name> ().Network_name = bot.GetComponent<Name> ()._name + " ";
             }
-            string rnd = randomWords [Random.Range (0, randomWords.Count)].ToLower ();
+            string word = randomWords [Random.Range (0, randomWords.Count)].ToLower ();
             // Draws again until the word is not among recent ones. This ends because the pool
             // holds far more distinct words than the 30 remembered.
-            if (last30WordsUsed.Contains (rnd)) {
+            if (last30WordsUsed.Contains (word)) {
                 while (true) {
-                    rnd = randomWords [Random.Range (0, randomWords.Count)].ToLower ();
+                    word = randomWords [Random.Range (0, randomWords.Count)].ToLower ();
 
-                    if (!last30WordsUsed.Contains (rnd)) {
+                    if (!last30WordsUsed.Contains (word)) {
                         break;
                     }
                 }
             }
-            last30WordsUsed.Add (rnd);
-            bot.GetComponent<Name> ().Network_name = bot.GetComponent<Name> ()._name + rnd;
+            last30WordsUsed.Add (word);
+            bot.GetComponent<Name> ().Network_name = bot.GetComponent<Name> ()._name + word;
             // Forgetting all at 30 lets words repeat only after a run of about 15 names.
             if (last30WordsUsed.Count >= 30) {
                 last30WordsUsed.Clear ();
@@ -477,20 +477,20 @@ public class BotHandler : NetworkBehaviour
             writer.WritePackedUInt32 ((uint)skinColor);
             return true;
         }
-        bool flag = false;
+        bool changed = false;
         if ((syncVarDirtyBits & 1uL) != 0uL) {
-            if (!flag) {
+            if (!changed) {
                 // In a delta, the dirty mask always comes first and is followed by each changed
                 // field in bit order. The reader relies on exactly this layout.
                 writer.WritePackedUInt64 (syncVarDirtyBits);
-                flag = true;
+                changed = true;
             }
             writer.WritePackedUInt32 ((uint)skinColor);
         }
-        if (!flag) {
+        if (!changed) {
             writer.WritePackedUInt64 (syncVarDirtyBits);
         }
-        return flag;
+        return changed;
     }
 
     public override void OnDeserialize (NetworkReader reader, bool initialState)
@@ -500,8 +500,8 @@ public class BotHandler : NetworkBehaviour
             return;
         }
         // Must read the mask before any field, mirroring the write order in OnSerialize.
-        long num = (long)reader.ReadPackedUInt64 ();
-        if ((num & 1L) != 0L) {
+        long dirtyBits = (long)reader.ReadPackedUInt64 ();
+        if ((dirtyBits & 1L) != 0L) {
             skinColor = (int)reader.ReadPackedUInt32 ();
         }
     }

@@ -6,13 +6,13 @@ public class ExitToLobbyButton : MonoBehaviour {
 
     public void OnClickButton()
     {
-        GameObject[] cubes = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
 
-        for (int i = 0; i < cubes.Length; i++)
+        for (int i = 0; i < players.Length; i++)
         {
-            if(cubes[i].GetComponent<NetworkIdentity>().isLocalPlayer)
+            if(players[i].GetComponent<NetworkIdentity>().isLocalPlayer)
             {
-                player = cubes[i];
+                player = players[i];
                 break;
             }
 

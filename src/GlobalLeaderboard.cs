@@ -8,9 +8,9 @@ public class GlobalLeaderboard : NetworkBehaviour
 
 
     [Command]
-    public void Cmd_UpdateLeaderboard(int take, string _name)
+    public void Cmd_UpdateLeaderboard(int row, string _name)
     {
-        if (text == null || take < 0 || take >= text.Length)
+        if (text == null || row < 0 || row >= text.Length)
         {
             return;
         }
@@ -18,14 +18,14 @@ public class GlobalLeaderboard : NetworkBehaviour
         {
             _name = "Unnamed";
         }
-        text[take].text = (take + 1) + " - " + _name;
-        Rpc_UpdateLeaderboard(take, _name);
+        text[row].text = (row + 1) + " - " + _name;
+        Rpc_UpdateLeaderboard(row, _name);
     }
 
     [ClientRpc]
-    public void Rpc_UpdateLeaderboard(int take, string _name)
+    public void Rpc_UpdateLeaderboard(int row, string _name)
     {
-        if (text == null || take < 0 || take >= text.Length)
+        if (text == null || row < 0 || row >= text.Length)
         {
             return;
         }
@@ -33,7 +33,7 @@ public class GlobalLeaderboard : NetworkBehaviour
         {
             _name = "Unnamed";
         }
-        text[take].text = (take + 1) + " - " + _name;
+        text[row].text = (row + 1) + " - " + _name;
     }
 
     [Command]
@@ -82,7 +82,7 @@ public class GlobalLeaderboard : NetworkBehaviour
         }
     }
 
-    public void CallCmd_UpdateLeaderboard(int take, string _name)
+    public void CallCmd_UpdateLeaderboard(int row, string _name)
     {
         if (!NetworkClient.active)
         {
@@ -90,7 +90,7 @@ public class GlobalLeaderboard : NetworkBehaviour
         }
         else if (isServer)
         {
-            Cmd_UpdateLeaderboard(take, _name);
+            Cmd_UpdateLeaderboard(row, _name);
         }
         else
         {
@@ -99,7 +99,7 @@ public class GlobalLeaderboard : NetworkBehaviour
             networkWriter.Write((short)5);
             networkWriter.WritePackedUInt32((uint)kCmdCmd_UpdateLeaderboard);
             networkWriter.Write(GetComponent<NetworkIdentity>().netId);
-            networkWriter.WritePackedUInt32((uint)take);
+            networkWriter.WritePackedUInt32((uint)row);
             networkWriter.Write(_name);
             SendCommandInternal(networkWriter, 0, "Cmd_UpdateLeaderboard");
         }

@@ -59,13 +59,13 @@ public class Leaderboard : NetworkBehaviour
             }
         }
 
-        int take = 0;
-        // take is the 0-based row, and the highest score goes to row 0. Tied scores have no
+        int row = 0;
+        // row is 0-based, and the highest score goes to row 0. Tied scores have no
         // guaranteed order.
         foreach (var item in dict.OrderByDescending(r => r.Value).Take(5))
         {
-            UpdateLeaderboard(item.Key, take);
-            take++;
+            UpdateLeaderboard(item.Key, row);
+            row++;
         }
 
         // The dictionary must be empty before the next pass, because Add throws on a key that is
@@ -77,8 +77,8 @@ public class Leaderboard : NetworkBehaviour
         StartCoroutine("GetScore");
     }
 
-    void UpdateLeaderboard(GameObject key, int take)
+    void UpdateLeaderboard(GameObject key, int row)
     {
-        globalLeaderboard.CallCmd_UpdateLeaderboard(take, key.GetComponent<Name>()._name);
+        globalLeaderboard.CallCmd_UpdateLeaderboard(row, key.GetComponent<Name>()._name);
     }
 }

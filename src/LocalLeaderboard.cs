@@ -58,16 +58,16 @@ public class LocalLeaderboard : NetworkBehaviour
 
         for (int i = 0; i < players.Count; i++)
         {
-            int take = 0;
+            int row = 0;
             // The rank shown is 1-based, so the third-highest score shows "3 - You". Outside the
             // top ten, the text keeps its last value.
             foreach (var item in dict.OrderByDescending(r => r.Value).Take(10))
             {
                 if(item.Key.gameObject == this.gameObject)
                 {
-                    localPlayerText.text = take + 1 + " - You";
+                    localPlayerText.text = row + 1 + " - You";
                 }
-                take++;                
+                row++;                
             }
         }
 

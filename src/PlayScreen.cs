@@ -72,8 +72,8 @@ public class PlayScreen : MonoBehaviour {
 		title.fontSize = 177;
 	}
 
-	public void SetActiveScreen (string n) {
-		activeScreen = n;
+	public void SetActiveScreen (string screen) {
+		activeScreen = screen;
 	}
 
 	/// <summary>
