@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -366,7 +365,6 @@ public class BotHandler : NetworkBehaviour
         {
             return skinColor;
         }
-        [param: In]
         set
         {
             // Dirty bit 1 is skinColor's slot. OnSerialize and OnDeserialize test the same bit.
